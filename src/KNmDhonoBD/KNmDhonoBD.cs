@@ -23,7 +23,7 @@ namespace KNmDhonoBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object objret, objret1, objret2;
+            object objret, objret1;
             try
             {
                 objret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -45,14 +45,10 @@ namespace KNmDhonoBD
 
                 return objret1;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                objret2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (objret2 == null) return DBNull.Value;
-
-                return objret2;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -265,13 +261,13 @@ namespace KNmDhonoBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -454,8 +450,6 @@ namespace KNmDhonoBD
             object[] lstrArray;
             int iRetorno;
             object[] g_tmpresult;
-            object[] tmpresult;
-            int ipiRetorno;
             object[] tmpLstrArray, piLstrArray;
             int ipiRetorno2;
 
@@ -480,14 +474,10 @@ namespace KNmDhonoBD
                 pDataOUT = piLstrArray;
                 return ipiRetorno2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                tmpLstrArray = (object[])pDataIN;
-                ipiRetorno = com.EjecutarSQL(tmpLstrArray, out tmpresult, out pStError);
-                pDataOUT = tmpresult;
-
-                return ipiRetorno;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
 
             catch (Exception ex)

@@ -23,6 +23,9 @@ namespace KNmDhonoBD.Tests
             Assert.Equal(new object[] { "ana" }, datos);
             Assert.Equal(1, kactus.ProgramLogin(new object[] { "ana", "" }, out datos, out error));
             Assert.Equal("Usuario y clave son obligatorios", error);
+            servidor.Detener();
+            Assert.Equal(1, servidor.Crear().ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
