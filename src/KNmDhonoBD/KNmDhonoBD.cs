@@ -15,8 +15,8 @@ namespace KNmDhonoBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
 
         private ServiceReference.IAppServerService com;
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -487,17 +487,17 @@ namespace KNmDhonoBD
         }
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_servicio = valueB;
 
-            KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService> client = new KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService>(g_valueA, g_valueB);
+            KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService> client = new KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService>(g_servidor, g_servicio);
             com = client.Channel;
 
         }
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
