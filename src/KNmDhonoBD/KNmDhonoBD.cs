@@ -279,21 +279,21 @@ namespace KNmDhonoBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] g_lstrArray;
+            object[] lstrArray;
 
             if (pDataIN is DBNull)
             {
-                g_lstrArray = new object[1];
-                g_lstrArray[0] = "";
+                lstrArray = new object[1];
+                lstrArray[0] = "";
             }
             else
             {
-                g_lstrArray = (object[])pDataIN;
+                lstrArray = (object[])pDataIN;
             }
             try
             {
                 object[] odRetData;
-                int iRetorno = com.Generic(g_lstrArray, out odRetData);
+                int iRetorno = com.Generic(lstrArray, out odRetData);
                 pDataOUT = odRetData;
                 return iRetorno;
             }
@@ -449,15 +449,15 @@ namespace KNmDhonoBD
         {
             object[] lstrArray;
             int iRetorno;
-            object[] g_tmpresult;
+            object[] pArrResultado;
             object[] tmpLstrArray, piLstrArray;
             int ipiRetorno2;
 
             try
             {
                 lstrArray = (object[])pDataIN;
-                iRetorno = com.EjecutarSQL(lstrArray, out g_tmpresult, out pStError);
-                pDataOUT = g_tmpresult;
+                iRetorno = com.EjecutarSQL(lstrArray, out pArrResultado, out pStError);
+                pDataOUT = pArrResultado;
                 return iRetorno;
             }
             catch (FaultException faultex)
