@@ -23,7 +23,7 @@ namespace KNmDhonoBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object objret, objret1;
+            object objret;
             try
             {
                 objret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -39,11 +39,11 @@ namespace KNmDhonoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                objret1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                objret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (objret1 == null) return DBNull.Value;
+                if (objret == null) return DBNull.Value;
 
-                return objret1;
+                return objret;
             }
             catch (TimeoutException ex)
             {
@@ -60,7 +60,7 @@ namespace KNmDhonoBD
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
             object[] amContenidoArreglo;
-            object objret1, objret2, objret3;
+            object objret;
             if (CommandText == null)
                 CommandText = "";
             if (Params is System.DBNull)
@@ -75,9 +75,9 @@ namespace KNmDhonoBD
             }
             try
             {
-                objret1 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref amContenidoArreglo, ref OwnerData);
+                objret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref amContenidoArreglo, ref OwnerData);
                 Params = "";
-                return objret1;
+                return objret;
             }
             catch (FaultException ex)
             {
@@ -86,17 +86,17 @@ namespace KNmDhonoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                objret2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref amContenidoArreglo, ref OwnerData);
+                objret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref amContenidoArreglo, ref OwnerData);
                 Params = "";
-                return objret2;
+                return objret;
 
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                objret3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref amContenidoArreglo, ref OwnerData);
+                objret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref amContenidoArreglo, ref OwnerData);
                 Params = "";
-                return objret3;
+                return objret;
 
             }
             catch (Exception ex)
@@ -395,9 +395,7 @@ namespace KNmDhonoBD
             try
             {
                 object[] lstrArray = (object[])pDataIN;
-                int iRetorno;
-                iRetorno = com.GenerarRMT(lstrArray);
-                return iRetorno;
+                return com.GenerarRMT(lstrArray);
 
             }
             catch (FaultException ex)
@@ -450,8 +448,6 @@ namespace KNmDhonoBD
             object[] lstrArray;
             int iRetorno;
             object[] pArrResultado;
-            object[] tmpLstrArray, piLstrArray;
-            int ipiRetorno2;
 
             try
             {
@@ -468,11 +464,11 @@ namespace KNmDhonoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                tmpLstrArray = (object[])pDataIN;
-                ipiRetorno2 = com.EjecutarSQL(tmpLstrArray, out piLstrArray, out pStError);
+                lstrArray = (object[])pDataIN;
+                iRetorno = com.EjecutarSQL(lstrArray, out pArrResultado, out pStError);
 
-                pDataOUT = piLstrArray;
-                return ipiRetorno2;
+                pDataOUT = pArrResultado;
+                return iRetorno;
             }
             catch (TimeoutException ex)
             {
@@ -490,8 +486,7 @@ namespace KNmDhonoBD
             g_servidor = valueA;
             g_servicio = valueB;
 
-            KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService> client = new KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService>(g_servidor, g_servicio);
-            com = client.Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmDhonoBD.ServiceReference.IAppServerService>(g_servidor, g_servicio).Channel;
 
         }
 
